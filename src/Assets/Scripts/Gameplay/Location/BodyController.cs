@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class BodyController : MonoBehaviour
+{
+    public GameplaySceneManager GameplaySceneManager;
+
+    public GameObject Body;
+    public Transform BallTransform;
+
+    public float RotationYMultiplier;
+    public float MinRotationY;
+    public float MaxRotationY;
+    [Range(0, 1)]
+    public float RotationSnapSpeedPercentage;
+
+    private Quaternion initBodyRotation;
+
+    void Awake()
+    {
+        initBodyRotation = Body.transform.rotation;
+    }
+
+    void Update()
+    {
+        var rotationYDelta = (BallTransform.position.x - Body.transform.position.x) * RotationYMultiplier;
+        rotationYDelta = Mathf.Clamp(rotationYDelta, MinRotationY, MaxRotationY);
+        var rotationY = Quaternion.Euler(0, rotationYDelta, 0) * initBodyRotation;
+        var relativeQ = rotationY * Quaternion.Inverse(Body.transform.rotation);
+        float q;
+        Vector3 r;
+        relativeQ.ToAngleAxis(out q, out r);
+        q = q * RotationSnapSpeedPercentage * Mathf.Clamp01(Time.deltaTime / (1 / 60f));
+        var realAngularVelocity = Quaternion.AngleAxis(q, r);
+        Body.transform.rotation = realAngularVelocity * Body.transform.rotation;
+    }
+}
