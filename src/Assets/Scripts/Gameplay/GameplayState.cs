@@ -1,0 +1,8 @@
+public enum GameplayState
+{
+    MainMenu,
+    Ready,
+    Playing,
+    LevelFailed,
+    LevelCompleted,
+}
