@@ -59,7 +59,9 @@ public class Commands
                 }
                 return "";
             case "toggle":
-                var toggle = (Toggle)Field(words[1]);
+                var toggle = typeof(GameplaySceneManager).GetField(words[1])?.GetValue(manager) as Toggle;
+                if (toggle == null)
+                    return "no such toggle";
                 toggle.isOn = !toggle.isOn;
                 return Describe(toggle);
             case "mouse":
@@ -151,7 +153,8 @@ public class Commands
                 var location = GameManager.Instance.LocationSceneManager;
                 return location == null ? "no location" : location.gameObject.name + ": " + Describe(location.AmbienceAudioSource);
             default:
-                return typeof(GameplaySceneManager).GetField(name) == null ? "no such object" : Describe(Field(name));
+                var field = typeof(GameplaySceneManager).GetField(name);
+                return field == null ? "no such object" : Describe(field.GetValue(scene.Manager));
         }
     }
 
@@ -173,11 +176,6 @@ public class Commands
     {
         var item = typeof(GameplaySceneManager).GetField(itemField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(scene.Manager);
         return item.GetType().GetField("Id").GetValue(item);
-    }
-
-    private object Field(string name)
-    {
-        return typeof(GameplaySceneManager).GetField(name).GetValue(scene.Manager);
     }
 
     private static string Describe(object value)

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 // Unity's part at load: the Gameplay scene, the prefabs and the location scenes that the scripts expect, built and woken.
 public class GameplayScene
 {
-    public static readonly string[] LocationSceneNames = { "Simple", "Park", "CityHall", "Roadside" };
+    private static readonly string[] LocationSceneNames = { "Simple", "Park", "CityHall", "Roadside" };
 
     private static readonly string[] ShownAtStart = { "MainMenu", "Hair", "Beard", "CoinPrefeb" };
 
@@ -21,7 +21,7 @@ public class GameplayScene
     public BodyController Body;
     public BallIndicator BallIndicator;
 
-    // The buttons and toggles, by the GameplaySceneManager handler that each calls.
+    // The buttons, by the GameplaySceneManager handler that each calls.
     public readonly Dictionary<string, Button> Buttons = new Dictionary<string, Button>();
 
     public static GameplayScene Load()
@@ -38,9 +38,7 @@ public class GameplayScene
             Engine.RegisterScene(name, () =>
             {
                 var location = new GameObject(name);
-                var ambience = location.AddComponent<AudioSource>();
-                ambience.clip = new AudioClip { name = name + "Ambience" };
-                location.AddComponent<LocationSceneManager>().AmbienceAudioSource = ambience;
+                location.AddComponent<LocationSceneManager>().AmbienceAudioSource = location.AddComponent<AudioSource>();
                 return location;
             });
         }

@@ -43,7 +43,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public float volume = 1;
 
         public bool isPlaying { get; private set; }

@@ -64,7 +64,6 @@ namespace UnityEngine
                 if (near > far)
                     return false;
             }
-            hitInfo.distance = near;
             hitInfo.point = ray.origin + ray.direction * near;
             return true;
         }
@@ -92,7 +91,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point;
-        public float distance;
     }
 
     // An orthographic view along the camera's forward axis; orthographicSize is half the view's height.

@@ -51,7 +51,6 @@ namespace UnityEngine
         Moved,
         Stationary,
         Ended,
-        Canceled,
     }
 
     public struct Touch
@@ -186,7 +185,6 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
         Additive,
     }
 

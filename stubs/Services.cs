@@ -59,7 +59,6 @@ namespace UnityEngine.Analytics
     public enum AcquisitionType
     {
         Soft,
-        Premium,
     }
 
     // Records each event, name and values, in Sent.

@@ -131,6 +131,18 @@ public class RuleTests : GameTest
         Assert.Equal("ignored", Run("click OnContinueButtonClicked"));
     }
 
+    [Fact]
+    public void A_rewarded_ad_not_watched_to_the_end_resets_the_stats()
+    {
+        SetLevel(3);
+        Monetization.ShowResultForTests = ShowResult.Skipped;
+        StartPlaying();
+        Run("kick", "floor", "click OnContinueButtonClicked");
+
+        Assert.Equal(GameplayState.Ready, Manager.GameplayState);
+        Assert.Equal(0, Manager.KickCount);
+    }
+
     [Theory]
     [InlineData(2, 1, true)]
     [InlineData(3, 0, true)]
