@@ -71,13 +71,7 @@ public class Commands
                 return "";
             case "kick":
                 var speed = words.Length > 1 ? Number(words[1]) : 6;
-                Engine.Step(() =>
-                {
-                    var landing = ball.velocity - leftBoot.Rigidbody.velocity;
-                    ball.position = leftBoot.transform.position + new Vector3(0, 0.3f, 0);
-                    ball.velocity = new Vector3(0, speed, 0);
-                    Contact("OnCollisionEnter", leftBoot.gameObject, landing);
-                });
+                Engine.Step(() => OnLeftBoot("OnCollisionEnter", new Vector3(0, speed, 0), ball.velocity - leftBoot.Rigidbody.velocity));
                 return "";
             case "stall":
                 var landingSpeed = ball.velocity - leftBoot.Rigidbody.velocity;
@@ -85,12 +79,7 @@ public class Commands
                 for (var i = 0; i <= frames; i++)
                 {
                     var message = i == 0 ? "OnCollisionEnter" : "OnCollisionStay";
-                    Engine.Step(() =>
-                    {
-                        ball.position = leftBoot.transform.position + new Vector3(0, 0.3f, 0);
-                        ball.velocity = Vector3.zero;
-                        Contact(message, leftBoot.gameObject, landingSpeed);
-                    });
+                    Engine.Step(() => OnLeftBoot(message, Vector3.zero, landingSpeed));
                 }
                 Contact("OnCollisionExit", leftBoot.gameObject, Vector3.zero);
                 return "";
@@ -126,6 +115,15 @@ public class Commands
             default:
                 return "unknown command";
         }
+    }
+
+    // The ball put on the left boot, leaving it at the given velocity, with the contact reported.
+    private void OnLeftBoot(string message, Vector3 velocity, Vector3 relativeVelocity)
+    {
+        var leftBoot = scene.Boots[0];
+        scene.BallRigidbody.position = leftBoot.transform.position + new Vector3(0, 0.3f, 0);
+        scene.BallRigidbody.velocity = velocity;
+        Contact(message, leftBoot.gameObject, relativeVelocity);
     }
 
     private void Contact(string message, GameObject other, Vector3 relativeVelocity)
