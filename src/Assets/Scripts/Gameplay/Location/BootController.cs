@@ -38,6 +38,11 @@ public class BootController : MonoBehaviour
 
     private int activeTouchFingerId;
 
+    // Input changes once a frame, which may run no physics tick or several: presses wait here for the next tick
+    private readonly List<Touch> frameTouches = new List<Touch>();
+    private bool isMouseButtonDownInFrame;
+    private Vector3 mouseButtonDownPosition;
+
     private Vector2 initStaminaImageRectTransformSizeDelta;
     private Color initStaminaImageColor;
 
@@ -57,6 +62,17 @@ public class BootController : MonoBehaviour
         initStaminaImageRectTransformSizeDelta = StaminaImageRectTransform.sizeDelta;
     }
 
+    void Update()
+    {
+        if (Input.touchSupported)
+            frameTouches.AddRange(Input.touches);
+        if (Input.GetMouseButtonDown(0))
+        {
+            isMouseButtonDownInFrame = true;
+            mouseButtonDownPosition = Input.mousePosition;
+        }
+    }
+
     void FixedUpdate()
     {
         var targetRigidbodyPosition = initRigidbodyPosition;
@@ -67,13 +83,13 @@ public class BootController : MonoBehaviour
             {
                 var touches = new List<Touch>();
                 if (Input.touchSupported)
-                    touches.AddRange(Input.touches);
-                else if (Input.GetMouseButtonDown(0))
+                    touches.AddRange(frameTouches);
+                else if (isMouseButtonDownInFrame)
                 {
                     touches.Add(new Touch()
                     {
                         phase = TouchPhase.Began,
-                        position = new Vector2(Input.mousePosition.x, Input.mousePosition.y),
+                        position = new Vector2(mouseButtonDownPosition.x, mouseButtonDownPosition.y),
                     });
                 }
 
@@ -140,12 +156,18 @@ public class BootController : MonoBehaviour
                         IsActive = false;
                     }
                 }
+
+                if (!touches.Exists(touch => touch.fingerId == activeTouchFingerId)) // Released on a frame with no tick
+                    IsActive = false;
             }
         }
         else
         {
             IsActive = false;
         }
+
+        frameTouches.Clear();
+        isMouseButtonDownInFrame = false;
 
         if (IsActive)
         {

@@ -36,6 +36,8 @@ public class FramesPerSecondCounter : MonoBehaviour
     void OnDisable()
     {
         framesPerSecond = 88.88f;
+        duration = 0.0f;
+        frameCount = 0;
 
         isEnabled = false;
     }
