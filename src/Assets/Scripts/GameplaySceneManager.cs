@@ -659,18 +659,18 @@ public class GameplaySceneManager : MonoBehaviour
         if (warningAudioTriggered)
         {
             // Determine the minimum stamina.
-            var minStmaina = 1.0f;
+            var minStamina = 1.0f;
             for (var i = 0; i < BootControllers.Length; i++)
             {
                 var bootController = BootControllers[i];
-                if (bootController.Stamina < minStmaina)
+                if (bootController.Stamina < minStamina)
                 {
-                    minStmaina = bootController.Stamina;
+                    minStamina = bootController.Stamina;
                 }
             }
 
             // Update the volume.
-            var volume = Mathf.Lerp(StaminaWarningAudioSourceMaxVolume, 0.0f, minStmaina / StaminaWarningAudioTriggerStaminaThreshold);
+            var volume = Mathf.Lerp(StaminaWarningAudioSourceMaxVolume, 0.0f, minStamina / StaminaWarningAudioTriggerStaminaThreshold);
             StaminaWarningAudioSource.volume = volume;
 
             if (!StaminaWarningAudioSource.isPlaying)
@@ -931,15 +931,15 @@ public class GameplaySceneManager : MonoBehaviour
         var playerLevelData = GameManager.Instance.PlayerLevelData;
         var playerCoinCountData = GameManager.Instance.PlayerCoinCountData;
 
-        // Get level clear coin(s) rewared.
-        var levelClearCoinsRewared = Mathf.RoundToInt(Mathf.Pow(playerLevelData.PlayerLevel, 1.3543f) * 5.0f);
+        // Get level clear coin(s) rewarded.
+        var levelClearCoinsRewarded = Mathf.RoundToInt(Mathf.Pow(playerLevelData.PlayerLevel, 1.3543f) * 5.0f);
 
         // Update level data.
         playerLevelData.PlayerLevel++;
         playerLevelData.Save();
 
         // Update coin count data.
-        playerCoinCountData.PlayerCoinCount += levelClearCoinsRewared;
+        playerCoinCountData.PlayerCoinCount += levelClearCoinsRewarded;
         playerCoinCountData.Save();
 
         currentLevel = Level.Create(playerLevelData.PlayerLevel);
@@ -951,7 +951,7 @@ public class GameplaySceneManager : MonoBehaviour
             StopCoroutine(startedLevelCompletedSequenceCoroutine);
         }
 
-        startedLevelCompletedSequenceCoroutine = StartCoroutine(LevelCompletedSequence(levelClearCoinsRewared));
+        startedLevelCompletedSequenceCoroutine = StartCoroutine(LevelCompletedSequence(levelClearCoinsRewarded));
 
         AnalyticsEvent.LevelComplete(playerLevelData.PlayerLevel - 1);
 
@@ -969,7 +969,7 @@ public class GameplaySceneManager : MonoBehaviour
         }
     }
 
-    private IEnumerator LevelCompletedSequence(int levelClearCoinsRewared)
+    private IEnumerator LevelCompletedSequence(int levelClearCoinsRewarded)
     {
         TipsCanvas.SetActive(false);
 
@@ -979,10 +979,10 @@ public class GameplaySceneManager : MonoBehaviour
 
         IsBootActive = false;
 
-        for (var i = 0; i < levelClearCoinsRewared; i++)
+        for (var i = 0; i < levelClearCoinsRewarded; i++)
         {
             var batchSize = 5;
-            var isFistOfBatch = (i + 1) % batchSize == 1;
+            var isFirstOfBatch = (i + 1) % batchSize == 1;
             var isLastOfBatch = (i + 1) % batchSize == 0;
 
             var coinPosition = MainCamera.ScreenToWorldPoint(new Vector3(LevelCompletedEffectRectTransform.position.x,
@@ -999,11 +999,11 @@ public class GameplaySceneManager : MonoBehaviour
             coin.OneShotAudioSource = OneShotAudioSource;
             coin.CoinHitAudioClip = CoinHitAudioClip;
             coin.CoinHitAudioClipVolumeScale = CoinHitAudioClipVolumeScale;
-            coin.CollectAnimationDuration *= isFistOfBatch ? 1.0f : UnityEngine.Random.Range(0.75f, 1.0f);
+            coin.CollectAnimationDuration *= isFirstOfBatch ? 1.0f : UnityEngine.Random.Range(0.75f, 1.0f);
             coin.IsCollectTriggerIncreasePlayerCoinCount = false;
             coin.IsCollectTriggerSavePlayerCoinCountData = false;
             coin.IsCollectTriggerCreateNewCoin = false;
-            coin.IsCollectTriggerPlaySound = isFistOfBatch;
+            coin.IsCollectTriggerPlaySound = isFirstOfBatch;
             coin.Collect();
 
             if (isLastOfBatch)
@@ -1995,8 +1995,8 @@ public class GameplaySceneManager : MonoBehaviour
         BallRenderer.materials[0].SetTexture("_BumpMap", hexagonNormalTexture);
         var pentagonTexture = Resources.Load("Textures/Ball/" + targetBallItem.PentagonTextureAssetName) as Texture2D;
         BallRenderer.materials[1].mainTexture = pentagonTexture;
-        var pentagonNormaltTexture = Resources.Load("Textures/Ball/" + targetBallItem.PentagonNormalTextureAssetName) as Texture2D;
-        BallRenderer.materials[1].SetTexture("_BumpMap", pentagonNormaltTexture);
+        var pentagonNormalTexture = Resources.Load("Textures/Ball/" + targetBallItem.PentagonNormalTextureAssetName) as Texture2D;
+        BallRenderer.materials[1].SetTexture("_BumpMap", pentagonNormalTexture);
     }
 
     public void OnCustomiseBallMenuBuyButtonClicked()

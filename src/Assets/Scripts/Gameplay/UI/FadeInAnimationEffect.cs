@@ -15,7 +15,7 @@ public class FadeInAnimationEffect : MonoBehaviour
     public float FadeInScale;
 
     private bool isFadeInFinished;
-    private float fadeInProgess;
+    private float fadeInProgress;
 
     private List<float> imageInitAlphas = new List<float>();
     private List<float> textInitAlphas = new List<float>();
@@ -26,7 +26,7 @@ public class FadeInAnimationEffect : MonoBehaviour
     void OnEnable()
     {
         isFadeInFinished = false;
-        fadeInProgess = 0;
+        fadeInProgress = 0;
 
         if (IsAlphaFadeIn)
         {
@@ -114,9 +114,9 @@ public class FadeInAnimationEffect : MonoBehaviour
         if (!isFadeInFinished)
         {
             var canFinishFadeInAnimation = false;
-            if (fadeInProgess > 1)
+            if (fadeInProgress > 1)
             {
-                fadeInProgess = 1;
+                fadeInProgress = 1;
                 canFinishFadeInAnimation = true;
             }
 
@@ -129,7 +129,7 @@ public class FadeInAnimationEffect : MonoBehaviour
                 {
                     var image = Images[i];
                     var imageInitAlpha = imageInitAlphas[i];
-                    var alpha = Mathf.Lerp(0, imageInitAlpha, fadeInProgess);
+                    var alpha = Mathf.Lerp(0, imageInitAlpha, fadeInProgress);
                     image.color = new Color(image.color.r, image.color.g, image.color.b, alpha);
                 }
                 
@@ -137,7 +137,7 @@ public class FadeInAnimationEffect : MonoBehaviour
                 {
                     var text = Texts[i];
                     var textInitAlpha = textInitAlphas[i];
-                    var alpha = Mathf.Lerp(0, textInitAlpha, fadeInProgess);
+                    var alpha = Mathf.Lerp(0, textInitAlpha, fadeInProgress);
                     text.color = new Color(text.color.r, text.color.g, text.color.b, alpha);
                 }
                 
@@ -152,7 +152,7 @@ public class FadeInAnimationEffect : MonoBehaviour
                 {
                     var image = Images[i];
                     var imageInitScale = imageInitScales[i];
-                    var scale = Vector3.Lerp(imageInitScale * FadeInScale, imageInitScale, fadeInProgess);
+                    var scale = Vector3.Lerp(imageInitScale * FadeInScale, imageInitScale, fadeInProgress);
                     image.transform.localScale = scale;
                 }
                 
@@ -160,7 +160,7 @@ public class FadeInAnimationEffect : MonoBehaviour
                 {
                     var text = Texts[i];
                     var textInitScale = textInitScales[i];
-                    var scale = Vector3.Lerp(textInitScale * FadeInScale, textInitScale, fadeInProgess);
+                    var scale = Vector3.Lerp(textInitScale * FadeInScale, textInitScale, fadeInProgress);
                     text.transform.localScale = scale;
                 }
                 
@@ -168,7 +168,7 @@ public class FadeInAnimationEffect : MonoBehaviour
 
             if (!canFinishFadeInAnimation)
             {
-                fadeInProgess += Time.deltaTime / FadeInDuration;
+                fadeInProgress += Time.deltaTime / FadeInDuration;
             }
             else
             {
