@@ -26,11 +26,11 @@ public class BodyController : MonoBehaviour
         rotationYDelta = Mathf.Clamp(rotationYDelta, MinRotationY, MaxRotationY);
         var rotationY = Quaternion.Euler(0, rotationYDelta, 0) * initBodyRotation;
         var relativeQ = rotationY * Quaternion.Inverse(Body.transform.rotation);
-        float q;
-        Vector3 r;
-        relativeQ.ToAngleAxis(out q, out r);
-        q = q * RotationSnapSpeedPercentage * Mathf.Clamp01(Time.deltaTime / (1 / 60f));
-        var realAngularVelocity = Quaternion.AngleAxis(q, r);
-        Body.transform.rotation = realAngularVelocity * Body.transform.rotation;
+        float angle;
+        Vector3 axis;
+        relativeQ.ToAngleAxis(out angle, out axis);
+        angle = angle * RotationSnapSpeedPercentage * Mathf.Clamp01(Time.deltaTime / (1 / 60f));
+        var rotationStep = Quaternion.AngleAxis(angle, axis);
+        Body.transform.rotation = rotationStep * Body.transform.rotation;
     }
 }

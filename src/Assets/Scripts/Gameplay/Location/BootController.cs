@@ -100,11 +100,11 @@ public class BootController : MonoBehaviour
 
                     var touchPosition = touch.position;
                     var ray = Camera.ScreenPointToRay(new Vector3(touchPosition.x, touchPosition.y, 0));
-                    RaycastHit hitInfo;
-                    var didHit = ActivateCollider.Raycast(ray, out hitInfo, 100);
-                    RaycastHit hitInfo2;
-                    var didHit2 = DragPlaneCollider.Raycast(ray, out hitInfo2, 100);
-                    if (didHit && didHit2)
+                    RaycastHit activateHitInfo;
+                    var didHitActivate = ActivateCollider.Raycast(ray, out activateHitInfo, 100);
+                    RaycastHit dragPlaneHitInfo;
+                    var didHitDragPlane = DragPlaneCollider.Raycast(ray, out dragPlaneHitInfo, 100);
+                    if (didHitActivate && didHitDragPlane)
                     {
                         activeTouchFingerId = touch.fingerId;
                         IsActive = true;
@@ -222,10 +222,10 @@ public class BootController : MonoBehaviour
             newVelocity = newVelocity.normalized * MaxTranslationSpeed;
         Rigidbody.velocity = newVelocity;
 
-        var rotationContrib1 = -Mathf.Max(Rigidbody.position.y - initRigidbodyPosition.y, 0) * RotationXMultiplier;
-        var rotationContrib2 = (Rigidbody.position.x - initRigidbodyPosition.x) * RotationYMultiplier;
-        var rotationContrib3 = (Rigidbody.position.x - initRigidbodyPosition.x) * RotationZMultiplier;
-        var rotationOffset = Quaternion.Euler(rotationContrib1, rotationContrib2, rotationContrib3) * initRigidbodyRotation;
+        var rotationX = -Mathf.Max(Rigidbody.position.y - initRigidbodyPosition.y, 0) * RotationXMultiplier;
+        var rotationY = (Rigidbody.position.x - initRigidbodyPosition.x) * RotationYMultiplier;
+        var rotationZ = (Rigidbody.position.x - initRigidbodyPosition.x) * RotationZMultiplier;
+        var rotationOffset = Quaternion.Euler(rotationX, rotationY, rotationZ) * initRigidbodyRotation;
         var relativeQ = rotationOffset * Quaternion.Inverse(Rigidbody.rotation);
         float angle;
         Vector3 axis;
