@@ -8,7 +8,7 @@ public class FramesPerSecondCounter : MonoBehaviour
     public float UpdateInterval = 0.5f;
 
     private float framesPerSecond = 88.88f;
-    private float duration;
+    private float framesPerSecondSum;
     private int frameCount;
     private float timeUntilUpdate;
     private float prevTime;
@@ -36,7 +36,7 @@ public class FramesPerSecondCounter : MonoBehaviour
     void OnDisable()
     {
         framesPerSecond = 88.88f;
-        duration = 0.0f;
+        framesPerSecondSum = 0.0f;
         frameCount = 0;
 
         isEnabled = false;
@@ -52,17 +52,17 @@ public class FramesPerSecondCounter : MonoBehaviour
         prevTime = timeNow;
 
         timeUntilUpdate = timeUntilUpdate - deltaTime;
-        duration += Time.timeScale / deltaTime; // accum frames, taking into account slowmo
+        framesPerSecondSum += Time.timeScale / deltaTime; // accum frames, taking into account slowmo
         ++frameCount;
 
         if (timeUntilUpdate <= 0.0)
         {
-            framesPerSecond = duration / frameCount;
+            framesPerSecond = framesPerSecondSum / frameCount;
             if (FramesPerSecondText != null)
-                FramesPerSecondText.text = string.Format("{0:F2} FPS", (float)framesPerSecond);
+                FramesPerSecondText.text = string.Format("{0:F2} FPS", framesPerSecond);
 
             timeUntilUpdate = UpdateInterval;
-            duration = 0.0f;
+            framesPerSecondSum = 0.0f;
             frameCount = 0;
         }
     }
