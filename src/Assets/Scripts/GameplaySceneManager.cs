@@ -2267,7 +2267,7 @@ public class GameplaySceneManager : MonoBehaviour
         playerCoinCountData.PlayerCoinCount = 10000;
         playerCoinCountData.Save();
 
-        displayPlayerCoinCount = 10000;
+        displayPlayerCoinCount = playerCoinCountData.PlayerCoinCount;
         UpdateCoinCountText();
     }
 
